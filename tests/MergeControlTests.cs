@@ -3,8 +3,6 @@ using System.Xml;
 using CalmeMex;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class MergeControlTests
 {
     static XmlDocument Load(string xml)

@@ -3,6 +3,9 @@ using System.IO;
 using System.Reflection;
 using Xunit;
 
+// The program test swaps the process-wide console and working directory.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class ProgramTests
 {
     static string RunProgram(string workDir)
