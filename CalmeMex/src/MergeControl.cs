@@ -59,7 +59,7 @@ namespace CalmeMex{
         {
             // Find all the text children of this element 
             XmlNodeList nlistText = tagSection.SelectNodes("./text()");
-            for (int iloop = (int)0; iloop < nlistText.Count; iloop += 1)
+            for (int iloop = 0; iloop < nlistText.Count; iloop += 1)
             {
                 string strContent = nlistText[iloop].InnerText;
                 // Only direct text children are handled here; deeper text is reached by recursion.
@@ -74,14 +74,14 @@ namespace CalmeMex{
             // Repeaters are skipped here because their content must be filled per data item, not
             // from the outer context.
             XmlNodeList nlistNonRepeater = tagSection.SelectNodes("*[not (@data-repeater)]");
-            for (int iloop = (int)0; iloop < nlistNonRepeater.Count; iloop += 1)
+            for (int iloop = 0; iloop < nlistNonRepeater.Count; iloop += 1)
             {
                 processChunk((XmlElement)nlistNonRepeater[iloop], contextData);
             }
 
             // Look for repeaters
             XmlNodeList nlistRepeater = tagSection.SelectNodes("*[@data-repeater]");
-            for (int iloop = (int)0; iloop < nlistRepeater.Count; iloop += 1)
+            for (int iloop = 0; iloop < nlistRepeater.Count; iloop += 1)
             {
                 string strRepeatQuery = ((XmlElement)nlistRepeater[iloop]).GetAttribute("data-repeater");
 
@@ -99,7 +99,7 @@ namespace CalmeMex{
 
                 // Select our data to repeat over during processing
                 XmlNodeList nlistData = contextData.SelectNodes(strRepeatQuery);
-                for (int iloopRep = (int)0; iloopRep < nlistData.Count; iloopRep += 1)
+                for (int iloopRep = 0; iloopRep < nlistData.Count; iloopRep += 1)
                 {
                     // Bring this element out of being the child of a fragment
                     XmlElement elemFrag = (XmlElement)domFrag.FirstChild.CloneNode(true);
@@ -109,11 +109,10 @@ namespace CalmeMex{
 
                     // Add our AFTER each loop so our processing does not   
                     // read what was added in the last iteration
-                    XmlNode nodeTarget = nlistRepeater[iloop];
                     // Appending after processing keeps later iterations from cloning or filling
                     // copies already added. With three matching data items the element ends up
                     // holding three filled copies; with none it stays empty.
-                    nodeTarget.InnerXml += elemFrag.InnerXml;
+                    nlistRepeater[iloop].InnerXml += elemFrag.InnerXml;
                 }
 
 
