@@ -26,7 +26,7 @@ namespace CalmeMex{
 
         public XmlDocument DoMerge(XmlElement tagInput)
         {
-            XmlDocument domeResult; 
+            XmlDocument domResult; 
             try
             {
                 if (_domTemplate == null)
@@ -34,25 +34,25 @@ namespace CalmeMex{
                     throw new System.NullReferenceException
                         ("There is no Template document to merge into!");
                 }
-                domeResult = new XmlDocument();
+                domResult = new XmlDocument();
                 // The template is imported with all descendants so merging never alters the
                 // template document itself.
-                domeResult.AppendChild(domeResult.ImportNode(_domTemplate.DocumentElement, true));
-                processChunk(domeResult.DocumentElement, tagInput);
+                domResult.AppendChild(domResult.ImportNode(_domTemplate.DocumentElement, true));
+                processChunk(domResult.DocumentElement, tagInput);
             }
             catch(System.Exception expAll)
             {
                 throw expAll; 
             }
-            return domeResult;
+            return domResult;
         }
 
         string queryMatch(Match m, XmlElement contextData)
         {
-            XmlNode contextPath = contextData.SelectSingleNode(m.Groups[1].Value);
+            XmlNode nodeMatch = contextData.SelectSingleNode(m.Groups[1].Value);
             // A token whose path matches nothing becomes an empty string; the first match is used
             // when several exist.
-            return contextPath != null? contextPath.InnerText : "";
+            return nodeMatch != null? nodeMatch.InnerText : "";
         }
 
         void processChunk(XmlElement tagSection, XmlElement contextData)
